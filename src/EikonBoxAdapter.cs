@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using System.Windows.Media;
 
 using CyvaVio.Toolkit.Utah;
-using CyvaVio.Aphrodite.Common;
 using CyvaVio.Aphrodite.Common.Entities;
 using CyvaVio.Aphrodite.Common.Events;
 using CyvaVio.Aphrodite.Common.ManagedCCF.Tools;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Threading;
-using ThomsonReuters.Aphrodite.Foundation.Security;
+using CyvaVio.Aphrodite.Foundation.Security;
 
 namespace CyvaVio.Toolkit.Utah.EikonBox
 {

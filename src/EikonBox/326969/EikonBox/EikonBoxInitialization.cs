@@ -2,15 +2,15 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Interop;
-using ThomsonReuters.Aphrodite.Foundation;
-using ThomsonReuters.Aphrodite.Foundation.Application;
-using ThomsonReuters.Aphrodite.Foundation.Configuration;
-using ThomsonReuters.Aphrodite.Foundation.Logging;
-using ThomsonReuters.Aphrodite.Foundation.Resources.Skins;
-using ThomsonReuters.Aphrodite.Foundation.Security;
-using ThomsonReuters.Aphrodite.Foundation.Cache;
-using ThomsonReuters.Container.Integration;
-using Thomson.Reuters.Toolkit.Utah;
+using CyvaVio.Aphrodite.Foundation;
+using CyvaVio.Aphrodite.Foundation.Application;
+using CyvaVio.Aphrodite.Foundation.Configuration;
+using CyvaVio.Aphrodite.Foundation.Logging;
+using CyvaVio.Aphrodite.Foundation.Resources.Skins;
+using CyvaVio.Aphrodite.Foundation.Security;
+using CyvaVio.Aphrodite.Foundation.Cache;
+using CyvaVio.Container.Integration;
+using CyvaVio.Toolkit.Utah;
 
 namespace CyvaVio.Toolkit.Utah.EikonBox
 {

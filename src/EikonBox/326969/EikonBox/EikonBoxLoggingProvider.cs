@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
-using ThomsonReuters.Aphrodite.Foundation.Configuration;
-using ThomsonReuters.Aphrodite.Foundation.Logging;
+using CyvaVio.Aphrodite.Foundation.Configuration;
+using CyvaVio.Aphrodite.Foundation.Logging;
 
 namespace CyvaVio.Toolkit.Utah.EikonBox
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using ThomsonReuters.Aphrodite.Foundation.Security;
+using CyvaVio.Aphrodite.Foundation.Security;
 
 namespace CyvaVio.Toolkit.Utah.EikonBox
 {

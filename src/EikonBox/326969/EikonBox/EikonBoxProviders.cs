@@ -1,9 +1,9 @@
 using System;
 using System.Text;
 using System.Net;
-using ThomsonReuters.Aphrodite.Foundation.Application;
-using ThomsonReuters.Container.Integration;
-using Thomson.Reuters.Toolkit.Utah.Security;
+using CyvaVio.Aphrodite.Foundation.Application;
+using CyvaVio.Container.Integration;
+using CyvaVio.Toolkit.Utah.Security;
 
 namespace CyvaVio.Toolkit.Utah.EikonBox
 {

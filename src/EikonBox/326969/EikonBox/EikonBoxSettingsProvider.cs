@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Threading;
-using ThomsonReuters.Aphrodite.Foundation.Security;
+using CyvaVio.Aphrodite.Foundation.Security;
 
 namespace CyvaVio.Toolkit.Utah.EikonBox
 {

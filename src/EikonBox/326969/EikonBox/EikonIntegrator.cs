@@ -1,5 +1,5 @@
-using ThomsonReuters.Aphrodite.Foundation.Application;
-using ThomsonReuters.SharedServices.Common.Interfaces;
+using CyvaVio.Aphrodite.Foundation.Application;
+using CyvaVio.SharedServices.Common.Interfaces;
 
 namespace CyvaVio.Toolkit.Utah.EikonBox
 {
