@@ -52,7 +52,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
 
     private static void _Initialize(IKobraHostServicesProvider servicesProvider, FrameworkElement adapter)
     {
-      EikonBoxProviders.Initialize();
+      EikonBoxProviders.Initialize(servicesProvider);
 
       string strComponentName = adapter.GetType().Name;
       ApplicationContext.LoggingProvider = new EikonBoxLoggingProvider(strComponentName);
