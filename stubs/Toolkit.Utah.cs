@@ -26,11 +26,13 @@ namespace CyvaVio.Toolkit.Utah.Security
     public static class AAAHelper
     {
         /// <summary>The sign-in cookie store: answers the cookie header held in the environment variable
-        /// EIKON_COOKIES, on WinINet's terms (a buffer too small gives false and the size needed).</summary>
+        /// EIKON_COOKIES, on WinINet's terms (http and https addresses only; a buffer too small gives false
+        /// and the size needed).</summary>
         public static bool InternetGetCookie(string url, string cookieName, StringBuilder cookieData, ref int size)
         {
             string cookies = Environment.GetEnvironmentVariable("EIKON_COOKIES");
-            if (String.IsNullOrEmpty(cookies))
+            string scheme = new Uri(url).Scheme;
+            if (String.IsNullOrEmpty(cookies) || (scheme != Uri.UriSchemeHttp && scheme != Uri.UriSchemeHttps))
             {
                 return false;
             }
