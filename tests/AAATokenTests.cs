@@ -40,5 +40,36 @@ namespace CyvaVio.Toolkit.Utah.EikonBox.Tests
             Environment.SetEnvironmentVariable("EIKON_COOKIES", "pad=" + new string('x', 300) + "; iplanetdirectorypro=long");
             Assert.Equal("long", token.SessionToken);
         }
+
+        [Fact]
+        public void WithoutTheSignInAddressTheTokenIsEmpty()
+        {
+            // The address is kept for the process once read, so it is read unset in a domain of its own.
+            Environment.SetEnvironmentVariable("RDE_SSO_COOKIE_URL", null);
+            Environment.SetEnvironmentVariable("EIKON_COOKIES", "iplanetdirectorypro=other");
+            AppDomain domain = AppDomain.CreateDomain("unset", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(UnsetSignInAddress.ReadToken);
+                Assert.Equal(string.Empty, domain.GetData("token"));
+                Assert.Equal("other", domain.GetData("tokenOnceSet"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Environment.SetEnvironmentVariable("RDE_SSO_COOKIE_URL", "cpurl://sso/");
+            }
+        }
+    }
+
+    internal static class UnsetSignInAddress
+    {
+        internal static void ReadToken()
+        {
+            IEikonIntegrator integrator = new EikonIntegrator();
+            AppDomain.CurrentDomain.SetData("token", integrator.GetAuthenticationToken());
+            Environment.SetEnvironmentVariable("RDE_SSO_COOKIE_URL", "cpurl://sso/");
+            AppDomain.CurrentDomain.SetData("tokenOnceSet", integrator.GetAuthenticationToken());
+        }
     }
 }

@@ -63,6 +63,10 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
 
     public static string GetAuthenticationToken()
     {
+        if (String.IsNullOrEmpty(SSOCookieUrl))
+        {
+          return String.Empty;
+        }
         return GetCookieForUri("iplanetdirectorypro", new Uri(SSOCookieUrl));
     }
 
@@ -84,7 +88,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
       get
       {
         //Need to cache this because it is requested every time SSO token is used
-        if (_ssoCookieUrl == null)
+        if (String.IsNullOrEmpty(_ssoCookieUrl))
         {
           _ssoCookieUrl = GetSettingValue("RDE_SSO_COOKIE_URL");
         }
