@@ -122,7 +122,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox.RMC
                     {
                         // compute the mouse position(LOWORD and HIWORD)
                         // number and sign preserving casts
-                        int lParam = m.LParam.ToInt32();
+                        int lParam = unchecked((int)m.LParam.ToInt64());
                         short x = (short)(lParam);
                         short y = (short)((lParam >> 16) & 0xffff);
 
