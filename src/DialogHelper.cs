@@ -30,8 +30,9 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         /// </summary>
         private static IntPtr GetTopParent(DependencyObject dobj, out IntPtr hostHwnd)
         {
-            HwndSource src = (HwndSource)HwndSource.FromDependencyObject(dobj);
-            IntPtr hwnd = hostHwnd = src.Handle;
+            HwndSource src = dobj != null ? (HwndSource)HwndSource.FromDependencyObject(dobj) : null;
+            hostHwnd = src != null ? src.Handle : IntPtr.Zero;
+            IntPtr hwnd = src != null ? src.Handle : System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
             while (hwnd != IntPtr.Zero)
             {
                 long style = GetWindowLong(hwnd, GWL_STYLE);
