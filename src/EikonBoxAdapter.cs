@@ -367,6 +367,11 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         #region GetControlState() : string
         private string GetControlState()
         {
+            if (AphroditeGroup == null)
+            {
+                return LastState ?? string.Empty;
+            }
+
             AphroditeGroupMementoState memento = AphroditeGroupMementoState.ExtractMementoState(AphroditeGroup.GetMemento());
             if (memento != null)
             {

@@ -357,6 +357,11 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         /// <returns></returns>
         private string GetControlState()
         {
+            if (this.AphroditeGroup == null)
+            {
+                return this.LastState ?? string.Empty;
+            }
+
             var mementoState = AphroditeGroupMementoState.ExtractMementoState(AphroditeGroup.GetMemento());
             if (mementoState != null)
             {
