@@ -63,11 +63,12 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
 
     public static string GetAuthenticationToken()
     {
-        if (String.IsNullOrEmpty(SSOCookieUrl))
+        string ssoCookieUrl = SSOCookieUrl;
+        if (String.IsNullOrEmpty(ssoCookieUrl))
         {
           return String.Empty;
         }
-        return GetCookieForUri("iplanetdirectorypro", new Uri(SSOCookieUrl));
+        return GetCookieForUri("iplanetdirectorypro", new Uri(ssoCookieUrl));
     }
 
     /// <summary>
