@@ -110,7 +110,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         /// <returns>The result the user selected.</returns>
         public static MessageBoxResult ShowMessageBox(DependencyObject launcher, string messageDigest, string messageDescription, string messageDetails, MessageBoxImage image, MessageBoxButton buttons)
         {
-            return ShowMessageBox(launcher, messageDigest, messageDescription, messageDetails, (string)null, image, buttons);
+            return ShowMessageBox(launcher, messageDigest, messageDescription, messageDetails, null, image, buttons);
         }
 
         /// <summary>

@@ -599,7 +599,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         {
             // Marshal to the UI thread
             Func<bool> backToGUI = () => { return SetContext(ContextType, Context); };
-            return (bool)this.Dispatcher.Invoke(backToGUI);
+            return this.Dispatcher.Invoke(backToGUI);
         }
 
         #endregion PutContext(...)

@@ -87,7 +87,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
 
                 // if the exception dialog is not confirmed, the exception stays unhandled.
                 bool? dialogResult = exceptionDialog.ShowDialog();
-                if (dialogResult == true && dialogResult != null)
+                if (dialogResult == true)
                 {
                     // exception has be handled or opt to ignore
                     e.Handled = true;
@@ -494,11 +494,6 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         {
             if (!UseCustomContextMenuing)
             {
-                if (_cm != null)
-                {
-                    _cm = null;
-                }
-
                 _cm = e.ContextMenu;
                 e.Handled = true;
             }
@@ -513,11 +508,6 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         {
             if (!UseCustomContextMenuing)
             {
-                if (_cm != null)
-                {
-                    _cm = null;
-                }
-
                 _cm = e.ContextMenu;
                 e.Handled = true;
             }
@@ -595,7 +585,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
                 return this.SetContext(ContextType, Context);
             };
 
-            return (bool)this.Dispatcher.Invoke(f);
+            return this.Dispatcher.Invoke(f);
         }
 
         /// <summary>
