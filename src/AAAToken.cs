@@ -29,7 +29,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
       }
       protected set
       {
-        // we body up this by design.
+        // ignored by design: the token is read afresh each time.
       }
     }
   }

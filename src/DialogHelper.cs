@@ -20,7 +20,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         private static extern long GetWindowLong(IntPtr hwnd, int index);
 
         [DllImport("User32.dll")]
-        private static extern bool EnableWindow(IntPtr hwmd, bool enabled);
+        private static extern bool EnableWindow(IntPtr hWnd, bool enabled);
 
         [DllImport("user32.dll")]
         static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint lpdwProcessId);
@@ -149,8 +149,8 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         {
             if (Aphrodite.Foundation.Resources.Skins.SkinManagerBase.UseControlResources == true)
             {
-                Aphrodite.Foundation.Resources.Skins.SkinManager _aphroditeControlSkinResource = new Aphrodite.Foundation.Resources.Skins.SkinManager(window);
-                _aphroditeControlSkinResource.SetSkin(Aphrodite.Foundation.Application.ApplicationContext.SessionManager.Settings.GetConfigurationSetting("RDE_USER_CURRENT_THEME").ToLower());
+                Aphrodite.Foundation.Resources.Skins.SkinManager skinManager = new Aphrodite.Foundation.Resources.Skins.SkinManager(window);
+                skinManager.SetSkin(Aphrodite.Foundation.Application.ApplicationContext.SessionManager.Settings.GetConfigurationSetting("RDE_USER_CURRENT_THEME").ToLower());
             }
         }
 

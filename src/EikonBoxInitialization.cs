@@ -72,10 +72,10 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
       string isLoggingActive = ConfigManager.AppSettings.Get("LogWindow");
       if (isLoggingActive == "True")
       {
-        LogToolWindow logToolwindow = new LogToolWindow();
-        WindowInteropHelper hlpr = new WindowInteropHelper(logToolwindow);
-        hlpr.Owner = Process.GetCurrentProcess().MainWindowHandle;
-        logToolwindow.Show();
+        LogToolWindow logToolWindow = new LogToolWindow();
+        WindowInteropHelper helper = new WindowInteropHelper(logToolWindow);
+        helper.Owner = Process.GetCurrentProcess().MainWindowHandle;
+        logToolWindow.Show();
       }
 
       SetTheme(null);

@@ -18,24 +18,24 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
     {
       _lifetime = TimeSpan.FromDays(14);
       
-      string LogfileLifetime = ConfigManager.AppSettings["LogfileLifetime"];
-      int fl;
-      if (Int32.TryParse(LogfileLifetime, out fl))
+      string logfileLifetime = ConfigManager.AppSettings["LogfileLifetime"];
+      int days;
+      if (Int32.TryParse(logfileLifetime, out days))
       {
-          _lifetime = TimeSpan.FromDays(fl);
+          _lifetime = TimeSpan.FromDays(days);
       }
     }
 
     internal EikonBoxLoggingProvider(string componentName)
     {
-      string RDEDataLogFolder = EikonBoxProviders.GetSettingValue(RDE_DATA_PATH_LOG);
+      string logFolder = EikonBoxProviders.GetSettingValue(RDE_DATA_PATH_LOG);
       
       //name the file with a time stamp
       string fileName = String.Format("{0}.{1}.txt", componentName, DateTime.Now.ToString("yyyyMMdd_HHmmss"));
-      _logPath = Path.Combine(RDEDataLogFolder, fileName);
+      _logPath = Path.Combine(logFolder, fileName);
       
       //delete old log files
-       CleanOldFiles(RDEDataLogFolder, componentName);
+       CleanOldFiles(logFolder, componentName);
     }
 
     public override void Log(LoggingSeverity severity, string message, Exception exception)
