@@ -32,7 +32,7 @@ namespace CyvaVio.Toolkit.Utah.EikonBox
         {
             HwndSource src = dobj != null ? (HwndSource)HwndSource.FromDependencyObject(dobj) : null;
             hostHwnd = src != null ? src.Handle : IntPtr.Zero;
-            IntPtr hwnd = src != null ? src.Handle : System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
+            IntPtr hwnd = src != null ? hostHwnd : System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
             while (hwnd != IntPtr.Zero)
             {
                 long style = GetWindowLong(hwnd, GWL_STYLE);
